@@ -1,0 +1,17 @@
+using BririTro.Controls;
+using BririTro.ViewModels;
+using Xamarin.Forms.Xaml;
+
+namespace BririTro.Views
+{
+    public partial class LocalizableObjectInfoPage : BaseContentPage<LocalizableObjectInfoViewModel>
+    {
+        /// <summary>
+        /// Shown as a tab inside DetailPage, so it hides its own toolbar and back button.
+        /// </summary>
+        public LocalizableObjectInfoPage() : base(useBackStackButton: false, hideToolbar: true)
+        {
+            InitializeComponent();
+        }
+    }
+}
