@@ -108,9 +108,10 @@ namespace BririTro
             MessagingCenterEx.Subscribe<LoginViewModel, AuthenticationPerformed>(this, async (sender, args) =>
             {
                 DataFetcher = new DataFetcher(
-                    version: APP_VERSION,
-                    device: CommonEnvironment.DeviceIdentifier,
-                    baseUrl: sender.WayDomain,
+                    appVersion: APP_VERSION,
+                    deviceIdentifier: CommonEnvironment.DeviceIdentifier,
+                    serviceURL: AUTHENTICATION_URL,
+                    wayDomain: sender.WayDomain,
                     userId: args.AuthenticationToken.UserId
                 );
                 var t1 = FetchLocalizableObjects();

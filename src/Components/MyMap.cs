@@ -1,8 +1,5 @@
 using Android.Content;
-using Android.Gms.Maps.Model;
 using TK.CustomMap;
-using TK.CustomMap.Api;
-using TK.CustomMap.Api.Google;
 
 namespace BririTro.Components
 {

@@ -1,12 +1,8 @@
-using Android.Speech;
 using Android.App;
 using Android.Content;
 using Android.Content.PM;
 using Android.OS;
 using Android.Runtime;
-using Android.Views;
-using Android.Widget;
-using Plugin.CurrentActivity;
 using Plugin.Permissions;
 using Xamarin;
 using static Android.App.VoiceInteractor;
@@ -31,6 +27,8 @@ namespace BririTro.Droid
             Popup.Init(this, bundle);
             global::Xamarin.Forms.Forms.Init(this, bundle);
             global::Xamarin.FormsMaps.Init(this, bundle);
+            // Sets the device identifier that sign-in and every fetch send.
+            Components.CommonEnvironment.Setup(new Xamarin.Forms.Size(Resources.DisplayMetrics.WidthPixels / Resources.DisplayMetrics.Density, Resources.DisplayMetrics.HeightPixels / Resources.DisplayMetrics.Density), () => { });
             LoadApplication(new App());
         }
 

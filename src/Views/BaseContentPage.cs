@@ -2,6 +2,7 @@ using BririTro.Components;
 using BririTro.Messages;
 using BririTro.ViewModels;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 namespace BririTro.Views
 {

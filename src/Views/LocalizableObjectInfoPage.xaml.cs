@@ -9,7 +9,7 @@ namespace BririTro.Views
         /// <summary>
         /// Shown as a tab inside DetailPage, so it hides its own toolbar and back button.
         /// </summary>
-        public LocalizableObjectInfoPage() : base(useBackStackButton: false, hideToolbar: true)
+        public LocalizableObjectInfoPage() : base(false, false)
         {
             InitializeComponent();
         }

@@ -3,9 +3,7 @@ using Xamarin.Forms.Xaml;
 using BririTro.ViewModels;
 using BririTro.Translations;
 using Xamarin.Forms.PlatformConfiguration;
-using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
 using BririTro.Behaviours;
-using BririTro.Helpers;
 using BririTro.Controls;
 using BririTro.Converters;
 

@@ -8,7 +8,7 @@ namespace BririTro.Views
         /// Login shows no back button or toolbar; the page binds busy state to hide the form while
         /// signing in.
         /// </summary>
-        public LoginPage() : base(useBackStackButton: false, hideToolbar: true)
+        public LoginPage() : base(false, false)
         {
             InitializeComponent();
         }

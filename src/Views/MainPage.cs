@@ -2,7 +2,6 @@ using System;
 using Rg.Plugins.Popup.Pages;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
-using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
 using BririTro.Behaviours;
 using BririTro.Translations;
 

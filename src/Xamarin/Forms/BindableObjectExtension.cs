@@ -17,7 +17,7 @@ namespace Xamarin.Forms
         /// Binds to the page's view model, not the page, so contentPage.ViewModel must already be
         /// set.
         /// </summary>
-        public static T BindContextToViewModel<TViewModel, T>(this T self, Views.IViewModelContent<TViewModel> contentPage) where TViewModel : BaseViewModel, IBaseViewModel, new() where T : BindableObject
+        public static T BindContextToViewModel<TViewModel, T>(this T self, BririTro.Views.IViewModelContent<TViewModel> contentPage) where TViewModel : BaseViewModel, IBaseViewModel, new() where T : BindableObject
         {
             self.BindingContext = contentPage.ViewModel;
             return self;
