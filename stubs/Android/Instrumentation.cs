@@ -4,10 +4,12 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Reflection;
 using System.Threading;
 using Android.App.Assist;
 using Android.OS;
 using Android.Util;
+using Xamarin.Forms;
 
 namespace Android.App
 {
@@ -17,9 +19,8 @@ namespace Android.App
 
         public Instrumentation()
         {
-            // Objects of an earlier process here are collected before the new main thread starts.
-            GC.Collect();
-            GC.WaitForPendingFinalizers();
+            // A new process: no subscriber of an earlier one hears its messages.
+            typeof(MessagingCenter).GetMethod("ClearSubscribers", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
             Looper = Looper.PrepareMainLooper();
             Log.Written += OnLog;
         }

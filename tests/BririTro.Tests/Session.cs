@@ -42,9 +42,9 @@ namespace BririTro.Tests
         public DetailPage Detail => (DetailPage)((NavigationPage)MainPage.Detail).CurrentPage;
         public T Tab<T>() where T : Page => Detail.Children.OfType<T>().Single();
 
-        public void StartServer(string dataFile = null)
+        public void StartServer(string dataFile = null, string url = "http://127.0.0.1:0")
         {
-            var args = new List<string> { "--urls", "http://127.0.0.1:0" };
+            var args = new List<string> { "--urls", url };
             if (dataFile != null)
                 args.AddRange(new[] { "--data", dataFile });
             Server = global::Server.TrackingServer.Create(args.ToArray());
