@@ -71,12 +71,16 @@ namespace BririTro.Controls
         #region Public Methods
 
         /// <summary>
-        /// Only reads the child count; no row is added.
+        /// Adds one caption/value row after the last one: the caption with CaptionStyle, and the
+        /// value with ValueStyle bound to propertyName of the binding context.
         /// </summary>
         public void AddRow(string label, string propertyName, BindingMode bindingMode = BindingMode.Default, IValueConverter converter = null,
             string stringFormat = null)
         {
-            var row = Children.Count;
+            var row = RowDefinitions.Count;
+            RowDefinitions.Add(new RowDefinition() { Height = new GridLength(1, GridUnitType.Auto) });
+            this.Children.Add(new Label() { Text = label, Style = CaptionStyle }, 0, row);
+            this.Children.Add(new Label() { Style = ValueStyle }.BindProperty(Label.TextProperty, propertyName, bindingMode, converter, stringFormat), 1, row);
         }
 
         #endregion

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Threading.Tasks;
 using BririTro.Translations;
 using BririTro.Models;
@@ -50,10 +51,16 @@ namespace BririTro.ViewModels
         
         Command _navigateToLocation;
         public Command NavigateToLocation => this._navigateToLocation 
-            ?? (this._navigateToLocation = new Command<LocalizableObject>(async (parameter) => await this.ExecuteNavigateToLocation()));
+            ?? (this._navigateToLocation = new Command<LocalizableObject>(async (parameter) => await this.ExecuteNavigateToLocation(parameter)));
 
-        async Task ExecuteNavigateToLocation()
+        /// <summary>
+        /// Opens the device's navigation to the vehicle's last position; a vehicle without a valid
+        /// location opens nothing.
+        /// </summary>
+        async Task ExecuteNavigateToLocation(LocalizableObject localizableObject)
         {
+            if (localizableObject?.LastEvent?.IsValidLocation == true)
+                Device.OpenUri(new Uri(string.Format(CultureInfo.InvariantCulture, "geo:{0},{1}", localizableObject.LastEvent.Latitude, localizableObject.LastEvent.Longitude)));
         }
 
 

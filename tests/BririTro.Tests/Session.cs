@@ -96,6 +96,15 @@ namespace BririTro.Tests
             WaitFor(() => App.MainPage is MainPage && App.LocalizableObjects.Count > 0 && Tab<WarningsPage>().ViewModel.Warnings != null);
         }
 
+        /// <summary>
+        /// Selects the vehicle's row in the list, as a tap on it does.
+        /// </summary>
+        public void Select(string name) => Main(() =>
+        {
+            var listView = Find<ListView>(List).Single();
+            listView.SelectedItem = listView.ItemsSource.Cast<Models.LocalizableObject>().Single(v => v.Name == name);
+        });
+
         public AlertArguments WaitForAlert(string title)
         {
             AlertArguments alert = null;
