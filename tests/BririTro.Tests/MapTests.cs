@@ -1,0 +1,220 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json;
+using System.Threading;
+using BririTro.Models;
+using BririTro.Models.Map;
+using BririTro.Views;
+using Rg.Plugins.Popup.Services;
+using SkiaSharp;
+using TK.CustomMap;
+using Xamarin.Forms;
+using Xunit;
+
+namespace BririTro.Tests
+{
+    public class MapTests
+    {
+        static TKCustomMap TheMap(Session session) => session.Tab<MapPage>().FindByName<TKCustomMap>("map");
+
+        static MapPin[] Pins(Session session, string layer) => TheMap(session).CustomPins.Cast<MapPin>().Where(p => p.LayerName == layer).ToArray();
+
+        static MapPin Pin(Session session, string title) => Pins(session, "LocalizableObjects").Single(p => p.Title == title);
+
+        /// <summary>
+        /// What the map's renderer does on a tap on a pin, or on a click on its callout.
+        /// </summary>
+        static void Tap(Session session, string title, bool callout = false) => session.Main(() =>
+        {
+            var map = TheMap(session);
+            var pin = Pin(session, title);
+            map.SelectedPin = pin;
+            (callout ? map.PinClickedCommand : map.PinSelectedCommand).Execute(pin);
+        });
+
+        static ToolbarItem PinModeItem(Session session) => session.Tab<MapPage>().ToolbarItems.Single();
+
+        [Fact]
+        public void The_first_load_fits_the_region_and_pins_each_located_vehicle_with_a_tinted_icon()
+        {
+            using var session = new Session();
+            session.SignInAndLoad();
+            session.Main(() =>
+            {
+                var region = TheMap(session).MapRegion;
+                Assert.Equal((45.0703 + 45.51) / 2, region.Center.Latitude, 6);
+                Assert.Equal((7.6869 + 9.26) / 2, region.Center.Longitude, 6);
+                Assert.Equal((45.51 - 45.0703) * 1.1, region.LatitudeDegrees, 6);
+                Assert.Equal((9.26 - 7.6869) * 1.1, region.LongitudeDegrees, 6);
+                Assert.Equal(new[] { "Valve 3", "Truck 7" }, Pins(session, "LocalizableObjects").Select(p => p.Title));
+            });
+            var image = session.Main(() => (StreamImageSource)Pin(session, "Truck 7").Image);
+            using var bitmap = SKBitmap.Decode(image.Stream(CancellationToken.None).Result);
+            Assert.Equal(new SKColor(255, 0, 0, 255), bitmap.GetPixel(bitmap.Width / 2, bitmap.Height / 2));
+        }
+
+        [Fact]
+        public void More_than_100_vehicles_lock_single_pin_mode()
+        {
+            var data = JsonSerializer.Deserialize<Server.TrackingData>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")));
+            data.Vehicles.AddRange(Enumerable.Range(1000, 100).Select(id => new Server.Vehicle { Id = id, Name = $"Car {id}", StatusColor = "000000", Users = new() { 1 } }));
+            var dataFile = Path.GetTempFileName();
+            File.WriteAllText(dataFile, JsonSerializer.Serialize(data));
+            using var session = new Session(dataFile);
+            session.SignInAndLoad();
+            session.Main(() =>
+            {
+                var viewModel = session.Tab<MapPage>().ViewModel;
+                Assert.Equal(PinVisibilityMode.SinglePin, viewModel.PinsMode);
+                Assert.True(viewModel.PinsModeLocked);
+                Assert.Empty(Pins(session, "LocalizableObjects"));
+                ((IMenuItemController)PinModeItem(session)).Activate();
+                Assert.Equal(PinVisibilityMode.SinglePin, viewModel.PinsMode);
+            });
+            File.Delete(dataFile);
+        }
+
+        [Fact]
+        public void Selecting_a_vehicle_selects_its_pin_and_centres_the_map()
+        {
+            using var session = new Session();
+            session.SignInAndLoad();
+            session.Select("Valve 3");
+            session.Select("Truck 7");
+            session.Main(() =>
+            {
+                Assert.Empty(Pin(session, "Valve 3").Tags);
+                var pin = Pin(session, "Truck 7");
+                Assert.Equal(new[] { "selected" }, pin.Tags);
+                Assert.Equal(pin.Position, TheMap(session).MapCenter);
+                Assert.Equal(2, Pins(session, "LocalizableObjects").Length);
+            });
+        }
+
+        [Fact]
+        public void The_pin_mode_item_toggles_single_and_multiple_pins()
+        {
+            using var session = new Session();
+            session.SignInAndLoad();
+            session.Select("Valve 3");
+            session.Main(() =>
+            {
+                var item = PinModeItem(session);
+                Assert.Equal(new[] { "Show All", "tabMultiplePins.png" }, new[] { item.Text, item.Icon.File });
+                ((IMenuItemController)item).Activate();
+                Assert.Equal(new[] { "Show Selected", "tabSinglePin.png" }, new[] { item.Text, item.Icon.File });
+                Assert.Equal(new[] { "Valve 3" }, Pins(session, "LocalizableObjects").Select(p => p.Title));
+            });
+            session.Select("Truck 7");
+            session.Main(() =>
+            {
+                Assert.Equal(new[] { "Truck 7" }, Pins(session, "LocalizableObjects").Select(p => p.Title));
+                ((IMenuItemController)PinModeItem(session)).Activate();
+                Assert.Equal(new[] { "Valve 3", "Truck 7" }, Pins(session, "LocalizableObjects").Select(p => p.Title));
+                Assert.Equal(new[] { "selected" }, Pin(session, "Truck 7").Tags);
+            });
+        }
+
+        [Fact]
+        public void A_tap_on_a_pin_selects_its_vehicle_in_the_list()
+        {
+            using var session = new Session();
+            session.SignInAndLoad();
+            Tap(session, "Truck 7");
+            session.Main(() =>
+            {
+                Assert.Equal("Truck 7", session.List.ViewModel.SelectedLocalizableObject.Name);
+                Assert.Equal("Truck 7", session.Detail.Title);
+            });
+        }
+
+        [Fact]
+        public void A_callout_click_opens_the_pin_popup_unless_the_map_is_busy()
+        {
+            using var session = new Session();
+            session.SignInAndLoad();
+            session.Main(() => session.Tab<MapPage>().ViewModel.IsBusy = true);
+            Tap(session, "Valve 3", callout: true);
+            session.Main(() => Assert.Empty(PopupNavigation.Instance.PopupStack));
+            session.Main(() => session.Tab<MapPage>().ViewModel.IsBusy = false);
+            Tap(session, "Valve 3", callout: true);
+            session.Main(() =>
+            {
+                var popup = Assert.IsType<LocalizableObjectMapPinPopup>(PopupNavigation.Instance.PopupStack.Single());
+                var texts = Session.Find<Label>(popup).Select(l => l.Text).ToArray();
+                Assert.Equal(new[] { "Valve 3", "Plate", "AB123CD", "Event date" }, texts.Take(4));
+                Assert.EndsWith("ago", texts[4]);
+                Assert.EndsWith("ago", texts[6]);
+                Assert.Equal("Via Milano, Cologno Monzese", texts[8]);
+            });
+        }
+
+        [Fact]
+        public void View_track_draws_the_last_two_days_and_closes_the_popup()
+        {
+            using var session = new Session();
+            session.SignInAndLoad();
+            Tap(session, "Valve 3");
+            Tap(session, "Valve 3", callout: true);
+            session.Main(() => Session.Click(Session.Find<Button>(PopupNavigation.Instance.PopupStack.Single()).First()));
+            session.WaitFor(() => PopupNavigation.Instance.PopupStack.Count == 0 && Pins(session, "Stops").Length > 0);
+            session.Main(() =>
+            {
+                var lines = TheMap(session).Polylines.ToList();
+                Assert.Equal(new[] { Color.Violet, Color.Blue }, lines.Select(l => l.Color));
+                Assert.All(lines, l => Assert.Equal(10, l.LineWidth));
+                Assert.Equal(11, lines.Sum(l => l.LineCoordinates.Count));
+                Assert.Equal(new[] { "rest.png", "start.png", "finish.png" }, Pins(session, "Stops").Select(p => ((FileImageSource)p.Image).File));
+                var region = TheMap(session).MapRegion;
+                Assert.Equal((45.4642 + 45.51) / 2, region.Center.Latitude, 6);
+                Assert.Equal(9.26 - 9.19, region.LongitudeDegrees, 6);
+            });
+        }
+
+        [Fact]
+        public void View_track_of_a_vehicle_with_one_position_says_there_is_no_history()
+        {
+            using var session = new Session();
+            session.SignInAndLoad();
+            Tap(session, "Truck 7");
+            Tap(session, "Truck 7", callout: true);
+            session.Main(() => Session.Click(Session.Find<Button>(PopupNavigation.Instance.PopupStack.Single()).First()));
+            var alert = session.WaitForAlert("View History");
+            Assert.Equal("No history for Truck 7 in this period.", alert.Message);
+            session.Main(() => Assert.Empty(Pins(session, "Stops")));
+        }
+
+        [Fact]
+        public void View_history_swaps_the_popups_and_draws_the_chosen_span()
+        {
+            using var session = new Session();
+            session.SignInAndLoad();
+            Tap(session, "Valve 3");
+            Tap(session, "Valve 3", callout: true);
+            session.Main(() => Session.Click(Session.Find<Button>(PopupNavigation.Instance.PopupStack.Single()).Last()));
+            session.WaitFor(() => PopupNavigation.Instance.PopupStack.SingleOrDefault() is ViewHistoryDateRangePopup);
+            var popup = session.Main(() => (ViewHistoryDateRangePopup)PopupNavigation.Instance.PopupStack.Single());
+            session.Main(() =>
+            {
+                Assert.Equal(TimeSpan.FromHours(4), popup.ViewModel.To - popup.ViewModel.From);
+                Assert.InRange(DateTime.Now - popup.ViewModel.To, TimeSpan.Zero, TimeSpan.FromMinutes(1));
+                var changes = 0;
+                popup.ViewModel.ViewHistoryCommand.CanExecuteChanged += (sender, e) => changes++;
+                popup.ViewModel.IsBusy = true;
+                Assert.False(popup.ViewModel.ViewHistoryCommand.CanExecute(null));
+                Assert.Equal(1, changes);
+                popup.ViewModel.IsBusy = false;
+                Session.Click(Session.Find<Button>(popup).Single());
+            });
+            session.WaitFor(() => PopupNavigation.Instance.PopupStack.Count == 0 && Pins(session, "Stops").Length > 0);
+            session.Main(() =>
+            {
+                var line = TheMap(session).Polylines.Single();
+                Assert.Equal(Color.Blue, line.Color);
+                Assert.Equal(11, line.LineCoordinates.Count);
+                Assert.Equal(3, Pins(session, "Stops").Length);
+            });
+        }
+    }
+}
