@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Flurl;
@@ -194,13 +195,14 @@ namespace BririTro.Components
             if (key == null)
                 return;
 
-            // Load all properties.
-            var properties = GetType().GetProperties();
+            // Load the class's own properties, not those it inherits from BindableObject.
+            var properties = GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
             foreach (var property in properties)
             {
                 // Each property is read by its own name within the group, so key "Settings" and
-                // property "Zoom" map to "Settings_Zoom".
-                property.SetValue(this, Storage.GetGroup(key).Get<object>(property.Name));
+                // property "Zoom" map to "Settings_Zoom", with its own type and its current value
+                // as the default.
+                property.SetValue(this, Storage.GetGroup(key).Get(property.Name, (dynamic)property.GetValue(this)));
             }
 
             // Listen to property changed.
