@@ -7,7 +7,7 @@ namespace BririTro.Views
     public partial class LocalizableObjectInfoPage : BaseContentPage<LocalizableObjectInfoViewModel>
     {
         /// <summary>
-        /// Shown as a tab inside DetailPage, so it hides its own toolbar and back button.
+        /// Shown as a tab inside DetailPage; InitializeComponent loads the XAML, as on MapPage.
         /// </summary>
         public LocalizableObjectInfoPage() : base(false, false)
         {
