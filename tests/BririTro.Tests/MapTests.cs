@@ -205,6 +205,9 @@ namespace BririTro.Tests
                 Assert.False(popup.ViewModel.ViewHistoryCommand.CanExecute(null));
                 Assert.Equal(1, changes);
                 popup.ViewModel.IsBusy = false;
+                var from = DateTime.Now.AddMinutes(-100);
+                Session.Find<DatePicker>(popup).First().Date = from.Date;
+                Session.Find<TimePicker>(popup).First().Time = from.TimeOfDay;
                 Session.Click(Session.Find<Button>(popup).Single());
             });
             session.WaitFor(() => PopupNavigation.Instance.PopupStack.Count == 0 && Pins(session, "Stops").Length > 0);
@@ -212,7 +215,7 @@ namespace BririTro.Tests
             {
                 var line = TheMap(session).Polylines.Single();
                 Assert.Equal(Color.Blue, line.Color);
-                Assert.Equal(11, line.LineCoordinates.Count);
+                Assert.Equal(8, line.LineCoordinates.Count);
                 Assert.Equal(3, Pins(session, "Stops").Length);
             });
         }
