@@ -10,9 +10,13 @@ namespace BririTro.Tests
     public class StartTests
     {
         [Fact]
-        public void MainActivity_shows_the_login_page_with_the_app_resources()
+        public void MainActivity_sets_up_the_environment_and_shows_the_login_page_with_the_app_resources()
         {
+            var metrics = Android.Content.Res.Resources.System.DisplayMetrics;
+            metrics.Density = 4f;
             using var session = new Session();
+            metrics.Density = 3f;
+            Assert.Equal(new Size(270, 480), BririTro.Components.CommonEnvironment.ScreenSize);
             session.Main(() =>
             {
                 var page = Assert.IsType<LoginPage>(Application.Current.MainPage);
