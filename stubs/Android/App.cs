@@ -112,7 +112,7 @@ namespace Android.App
     /// </summary>
     public class Application : ContextWrapper
     {
-        public static Context Context { get; internal set; } = new Application();
+        public static Context Context { get; } = new Application();
     }
 
     public class Activity : ContextWrapper
@@ -236,12 +236,7 @@ namespace Android.App
 
                 public Option(string label, int index)
                 {
-                    Label = label;
-                    Index = index;
                 }
-
-                public string Label { get; }
-                public int Index { get; }
 
                 public Option AddSynonym(string synonym)
                 {

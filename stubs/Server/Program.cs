@@ -104,7 +104,7 @@ namespace Server
                     return Refuse(reason);
                 return Answer(VehiclesOf(data, user).Select(v =>
                 {
-                    var last = data.Positions.Where(p => p.Vehicle == v.Id).OrderBy(p => p.MinutesAgo).FirstOrDefault();
+                    var last = LastPosition(data, v.Id);
                     return new
                     {
                         ServerId = v.Id, v.Name, v.Description, v.StatusName, v.StatusColor, v.Driver, v.Plate,
@@ -125,7 +125,7 @@ namespace Server
                 var vehicles = VehiclesOf(data, user).ToList();
                 return Answer(data.Alerts.Select((a, index) => (Alert: a, ServerId: index + 1L)).SelectMany(a => vehicles.Where(v => v.Id == a.Alert.Vehicle).Select(v =>
                 {
-                    var last = data.Positions.Where(p => p.Vehicle == v.Id).OrderBy(p => p.MinutesAgo).FirstOrDefault();
+                    var last = LastPosition(data, v.Id);
                     return new
                     {
                         a.ServerId, DeviceId = v.Id, DeviceName = v.Name, EventDate = TimeOf(a.Alert.MinutesAgo), a.Alert.Description,
@@ -198,6 +198,8 @@ namespace Server
             return data.Users.FirstOrDefault(u => string.Equals(u.Domain, request.Query["WAYDomain"], StringComparison.OrdinalIgnoreCase)
                 && u.Id.ToString(CultureInfo.InvariantCulture) == request.Query["UserId"]);
         }
+
+        static Position LastPosition(TrackingData data, long vehicleId) => data.Positions.Where(p => p.Vehicle == vehicleId).OrderBy(p => p.MinutesAgo).FirstOrDefault();
 
         static IEnumerable<Vehicle> VehiclesOf(TrackingData data, User user) => data.Vehicles.Where(v => v.Users.Contains(user.Id));
     }

@@ -33,6 +33,21 @@ namespace BririTro.Tests
             (callout ? map.PinClickedCommand : map.PinSelectedCommand).Execute(pin);
         });
 
+        /// <summary>
+        /// Taps the vehicle's pin, clicks its callout, and clicks View Track or View History on
+        /// the pin popup.
+        /// </summary>
+        static void ClickInPinPopup(Session session, string title, bool viewTrack)
+        {
+            Tap(session, title);
+            Tap(session, title, callout: true);
+            session.Main(() =>
+            {
+                var buttons = Session.Find<Button>(PopupNavigation.Instance.PopupStack.Single());
+                Session.Click(viewTrack ? buttons.First() : buttons.Last());
+            });
+        }
+
         static ToolbarItem PinModeItem(Session session) => session.Tab<MapPage>().ToolbarItems.Single();
 
         [Fact]
@@ -155,9 +170,7 @@ namespace BririTro.Tests
         {
             using var session = new Session();
             session.SignInAndLoad();
-            Tap(session, "Valve 3");
-            Tap(session, "Valve 3", callout: true);
-            session.Main(() => Session.Click(Session.Find<Button>(PopupNavigation.Instance.PopupStack.Single()).First()));
+            ClickInPinPopup(session, "Valve 3", viewTrack: true);
             session.WaitFor(() => PopupNavigation.Instance.PopupStack.Count == 0 && Pins(session, "Stops").Length > 0);
             session.Main(() =>
             {
@@ -177,9 +190,7 @@ namespace BririTro.Tests
         {
             using var session = new Session();
             session.SignInAndLoad();
-            Tap(session, "Truck 7");
-            Tap(session, "Truck 7", callout: true);
-            session.Main(() => Session.Click(Session.Find<Button>(PopupNavigation.Instance.PopupStack.Single()).First()));
+            ClickInPinPopup(session, "Truck 7", viewTrack: true);
             var alert = session.WaitForAlert("View History");
             Assert.Equal("No history for Truck 7 in this period.", alert.Message);
             session.Main(() => Assert.Empty(Pins(session, "Stops")));
@@ -190,9 +201,7 @@ namespace BririTro.Tests
         {
             using var session = new Session();
             session.SignInAndLoad();
-            Tap(session, "Valve 3");
-            Tap(session, "Valve 3", callout: true);
-            session.Main(() => Session.Click(Session.Find<Button>(PopupNavigation.Instance.PopupStack.Single()).Last()));
+            ClickInPinPopup(session, "Valve 3", viewTrack: false);
             session.WaitFor(() => PopupNavigation.Instance.PopupStack.SingleOrDefault() is ViewHistoryDateRangePopup);
             var popup = session.Main(() => (ViewHistoryDateRangePopup)PopupNavigation.Instance.PopupStack.Single());
             session.Main(() =>
