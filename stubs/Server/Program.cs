@@ -149,28 +149,32 @@ namespace Server
                     .Select(p => (Position: p, Date: TimeOf(p.MinutesAgo)))
                     .Where(p => p.Date >= fromDate && p.Date <= toDate).OrderBy(p => p.Date).ToList();
 
-                // A movement ends at a stop: consecutive positions at one place, or a gap in time.
-                // The next movement starts where the vehicle leaves that place.
+                // A stop, consecutive positions at one place or a gap in time after a position, starts a
+                // new movement at the stop's position, with the stop's length and address as its StopData.
+                // The positions before the first stop make a movement with no StopData.
                 var movements = new List<object>();
                 var current = new List<object>();
+                object stopData = null;
                 for (int i = 0; i < points.Count; i++)
                 {
-                    current.Add(new { points[i].Date, Lat = points[i].Position.Latitude, Lon = points[i].Position.Longitude });
                     int last = i;
                     while (last + 1 < points.Count && points[last + 1].Position.Latitude == points[i].Position.Latitude && points[last + 1].Position.Longitude == points[i].Position.Longitude)
                         last++;
                     bool gap = last + 1 < points.Count && points[last + 1].Date - points[last].Date > GAP;
                     if (last > i || gap)
                     {
+                        if (current.Count > 0)
+                            movements.Add(new { Positions = current, StopData = stopData });
                         var stopEnd = gap ? points[last + 1].Date : points[last].Date;
-                        movements.Add(new { Positions = current, StopData = new { StopTime = (long)(stopEnd - points[i].Date).TotalSeconds, points[i].Position.Address } });
                         current = new List<object>();
-                        if (last > i)
-                            i = last - 1;
+                        stopData = new { StopTime = (long)(stopEnd - points[i].Date).TotalSeconds, points[i].Position.Address };
                     }
+                    for (int j = i; j <= last; j++)
+                        current.Add(new { points[j].Date, Lat = points[j].Position.Latitude, Lon = points[j].Position.Longitude });
+                    i = last;
                 }
                 if (current.Count > 0)
-                    movements.Add(new { Positions = current, StopData = (object)null });
+                    movements.Add(new { Positions = current, StopData = stopData });
 
                 return Answer(new { ObjectId = vehicle.Id, FromDate = fromDate, ToDate = toDate, Movements = movements });
             });

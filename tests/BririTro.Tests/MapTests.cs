@@ -10,6 +10,7 @@ using Rg.Plugins.Popup.Services;
 using SkiaSharp;
 using TK.CustomMap;
 using Xamarin.Forms;
+using Xamarin.Forms.Maps;
 using Xunit;
 
 namespace BririTro.Tests
@@ -178,7 +179,11 @@ namespace BririTro.Tests
                 Assert.Equal(new[] { Color.Violet, Color.Blue }, lines.Select(l => l.Color));
                 Assert.All(lines, l => Assert.Equal(10, l.LineWidth));
                 Assert.Equal(11, lines.Sum(l => l.LineCoordinates.Count));
-                Assert.Equal(new[] { "rest.png", "start.png", "finish.png" }, Pins(session, "Stops").Select(p => ((FileImageSource)p.Image).File));
+                var pins = Pins(session, "Stops");
+                Assert.Equal(new[] { "rest.png", "start.png", "finish.png" }, pins.Select(p => ((FileImageSource)p.Image).File));
+                Assert.Equal(new[] { new Position(45.485, 9.215), new Position(45.4642, 9.19), new Position(45.51, 9.26) }, pins.Select(p => p.Position));
+                Assert.Equal($"{DateTime.Parse(pins[1].Title).AddMinutes(25)} (00.00:15:00)", pins[0].Title);
+                Assert.Equal("Via Padova 10, Milano", pins[0].Subtitle);
                 var region = TheMap(session).MapRegion;
                 Assert.Equal((45.4642 + 45.51) / 2, region.Center.Latitude, 6);
                 Assert.Equal(9.26 - 9.19, region.LongitudeDegrees, 6);
@@ -225,7 +230,9 @@ namespace BririTro.Tests
                 var line = TheMap(session).Polylines.Single();
                 Assert.Equal(Color.Blue, line.Color);
                 Assert.Equal(8, line.LineCoordinates.Count);
-                Assert.Equal(3, Pins(session, "Stops").Length);
+                var pins = Pins(session, "Stops");
+                Assert.Equal(new[] { new Position(45.485, 9.215), new Position(45.485, 9.215), new Position(45.51, 9.26) }, pins.Select(p => p.Position));
+                Assert.Equal($"{pins[1].Title} (00.00:15:00)", pins[0].Title);
             });
         }
     }
