@@ -183,11 +183,10 @@ namespace BririTro
                 {
                     IsFetchingLocalizableObjects = true;
 
-                    localizableObjects.Clear();
-
                     var result = await DataFetcher.GetLocalizableObjects();
                     if (result.Success)
                     {
+                        localizableObjects.Clear();
                         localizableObjects.AddRange(result.Content);
                         // Subscribers receive the shared list itself, not a copy.
                         MessagingCenterEx.Send(this, new LocalizableObjectsLoaded(localizableObjects));
@@ -197,8 +196,9 @@ namespace BririTro
                     }
 
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
+                    await MainPage.DisplayAlert("Localizable Objects Loading Error", e.Message, "Ok");
                 }
                 finally
                 {
@@ -216,11 +216,10 @@ namespace BririTro
                 {
                     IsFetchingWarnings = true;
 
-                    warnings.Clear();
-
                     var result = await DataFetcher.GetWarnings();
                     if (result.Success)
                     {
+                        warnings.Clear();
                         warnings.AddRange(result.Content);
                         MessagingCenterEx.Send(this, new WarningsLoaded(warnings));
                     } else
@@ -229,8 +228,9 @@ namespace BririTro
                     }
 
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
+                    await MainPage.DisplayAlert("Warnings Loading Error", e.Message, "Ok");
                 }
                 finally
                 {

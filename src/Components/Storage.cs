@@ -231,10 +231,13 @@ namespace BririTro.Components
         {
             string key = string.Format("{0}_{1}", groupKey, propertyName);
 
-            // Dispatches on the runtime type. Null matches no type pattern, so null values cannot
-            // be stored.
+            // Dispatches on the runtime type. Null matches no type pattern, so it is stored as a
+            // null string, the only supported type that can be null.
             switch (value)
             {
+                case null:
+                    return CrossSettings.Current.AddOrUpdateValue(key, (string)null);
+
                 case bool v:
                     return CrossSettings.Current.AddOrUpdateValue(key, v);
 

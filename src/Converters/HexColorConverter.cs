@@ -24,7 +24,7 @@ namespace BririTro.Converters
 		public object ConvertBack(object value, Type targetType,
 							object parameter, CultureInfo culture)
 		{
-			return ((Color)value).ToString();
+			return ((Color)value).ToHex();
 		}
 	}
 }

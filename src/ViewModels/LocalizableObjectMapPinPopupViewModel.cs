@@ -96,10 +96,14 @@ namespace BririTro.ViewModels
                     {
                         MessagingCenterEx.Send(this, new LocalizableObjectHistoryReceived(result.Content));
                     }
+                    else
+                    {
+                        await page.DisplayAlert("ViewTrace Error", result.Reason, "Ok");
+                    }
                     try
                     {
-                        // The popup is closed whether or not the request succeeded; errors from
-                        // closing are ignored.
+                        // The popup is closed whether or not the request succeeded, after any
+                        // error is shown; errors from closing are ignored.
                         await PopupNavigation.Instance.PopAsync();
                     }
                     catch { }

@@ -208,7 +208,7 @@ namespace BririTro.ViewModels
                 // when nothing was selected.
                 SelectedLocalizableObject = args.LocalizableObjects.Where(obj => obj.ServerId == SelectedLocalizableObject?.ServerId).FirstOrDefault();
                 // Single-pin mode redraws only the selected object. SetPin is called even when the
-                // selection is null here.
+                // selection is null here, and then removes the object pins.
                 if (PinsMode == PinVisibilityMode.MultiplePins)
                     RedrawAllLocalizableObjectPins(args.LocalizableObjects);
                 else
@@ -297,9 +297,9 @@ namespace BririTro.ViewModels
         {
             lock (LOCK_PINS)
             {
-                // This drops this object's existing pin before re-adding it. It matches any
-                // object-layer pin whose Title contains the name as a substring.
-                RemovePins(LAYER_LOCALIZABLE_OBJECTS, p => p.Title.Contains(localizableObject.Name));
+                // This drops this object's existing pin before re-adding it. It matches the
+                // object-layer pin whose Title is the name; with no object, every object pin goes.
+                RemovePins(LAYER_LOCALIZABLE_OBJECTS, p => localizableObject == null || p.Title == localizableObject.Name);
                 // Pins that were previously selected are demoted back to the unselected icon.
                 // ToList takes a snapshot because the loop changes the pins.
                 foreach (var pin in PinsOnMap.Where(p => p.Tags.Contains("selected")).ToList())
@@ -409,7 +409,7 @@ namespace BririTro.ViewModels
                         {
                             var popup = new LocalizableObjectMapPinPopup(localizableObject);
                             popup.CloseWhenBackgroundIsClicked = true;
-                            await PopupNavigation.Instance.PushAsync(popup, true).ConfigureAwait(false);
+                            await PopupNavigation.Instance.PushAsync(popup, true);
                         }
 
                         break;

@@ -81,8 +81,13 @@ namespace BririTro.ViewModels
 
             if (result.Success)
             {
-                // A failed result sends nothing; the popup is closed either way.
+                // A failed result sends nothing and shows its reason; the popup is closed either
+                // way.
                 MessagingCenterEx.Send(this, new LocalizableObjectHistoryReceived(result.Content));
+            }
+            else
+            {
+                await page.DisplayAlert("ViewHistory Error", result.Reason, "Ok");
             }
             try
             {

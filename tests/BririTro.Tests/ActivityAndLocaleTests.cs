@@ -108,6 +108,8 @@ namespace BririTro.Tests
             Assert.Equal(("", 0d, false), (plain.String, plain.Number, plain.Boolean));
             plain.String = "other";
             Assert.Equal("text", new DataHolder("holder").String);
+            again.String = null;
+            Assert.Null(new DataHolder("holder").String);
             File.Delete(CrossSettings.FilePath);
         }
     }

@@ -49,6 +49,18 @@ namespace BririTro.Tests
             });
         }
 
+        /// <summary>
+        /// A copy of the server's data file, changed as the test needs.
+        /// </summary>
+        static string DataFile(Action<Server.TrackingData> change)
+        {
+            var data = JsonSerializer.Deserialize<Server.TrackingData>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")));
+            change(data);
+            var dataFile = Path.GetTempFileName();
+            File.WriteAllText(dataFile, JsonSerializer.Serialize(data));
+            return dataFile;
+        }
+
         static ToolbarItem PinModeItem(Session session) => session.Tab<MapPage>().ToolbarItems.Single();
 
         [Fact]
@@ -73,10 +85,7 @@ namespace BririTro.Tests
         [Fact]
         public void More_than_100_vehicles_lock_single_pin_mode()
         {
-            var data = JsonSerializer.Deserialize<Server.TrackingData>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")));
-            data.Vehicles.AddRange(Enumerable.Range(1000, 100).Select(id => new Server.Vehicle { Id = id, Name = $"Car {id}", StatusColor = "000000", Users = new() { 1 } }));
-            var dataFile = Path.GetTempFileName();
-            File.WriteAllText(dataFile, JsonSerializer.Serialize(data));
+            var dataFile = DataFile(data => data.Vehicles.AddRange(Enumerable.Range(1000, 100).Select(id => new Server.Vehicle { Id = id, Name = $"Car {id}", StatusColor = "000000", Users = new() { 1 } })));
             using var session = new Session(dataFile);
             session.SignInAndLoad();
             session.Main(() =>
@@ -94,7 +103,12 @@ namespace BririTro.Tests
         [Fact]
         public void Selecting_a_vehicle_selects_its_pin_and_centres_the_map()
         {
-            using var session = new Session();
+            var dataFile = DataFile(data =>
+            {
+                data.Vehicles.Add(new Server.Vehicle { Id = 104, Name = "Truck 70", StatusColor = "000000", Users = new() { 1 } });
+                data.Positions.Add(new Server.Position { Vehicle = 104, MinutesAgo = 10, Latitude = 45.1, Longitude = 7.7 });
+            });
+            using var session = new Session(dataFile);
             session.SignInAndLoad();
             session.Select("Valve 3");
             session.Select("Truck 7");
@@ -104,8 +118,9 @@ namespace BririTro.Tests
                 var pin = Pin(session, "Truck 7");
                 Assert.Equal(new[] { "selected" }, pin.Tags);
                 Assert.Equal(pin.Position, TheMap(session).MapCenter);
-                Assert.Equal(2, Pins(session, "LocalizableObjects").Length);
+                Assert.Equal(new[] { "Truck 7", "Truck 70", "Valve 3" }, Pins(session, "LocalizableObjects").Select(p => p.Title).OrderBy(t => t));
             });
+            File.Delete(dataFile);
         }
 
         [Fact]
@@ -129,7 +144,18 @@ namespace BririTro.Tests
                 ((IMenuItemController)PinModeItem(session)).Activate();
                 Assert.Equal(new[] { "Valve 3", "Truck 7" }, Pins(session, "LocalizableObjects").Select(p => p.Title));
                 Assert.Equal(new[] { "selected" }, Pin(session, "Truck 7").Tags);
+                ((IMenuItemController)PinModeItem(session)).Activate();
             });
+
+            // A reload without the selected vehicle leaves no pin in single-pin mode.
+            var dataFile = DataFile(data => data.Vehicles.Single(v => v.Name == "Truck 7").Users = new() { 2 });
+            var url = session.ServerUrl;
+            session.Server.StopAsync().Wait();
+            session.StartServer(dataFile, url);
+            session.Main(() => session.App.FetchLocalizableObjects());
+            session.WaitFor(() => !session.App.IsFetchingLocalizableObjects);
+            session.Main(() => Assert.Empty(Pins(session, "LocalizableObjects")));
+            File.Delete(dataFile);
         }
 
         [Fact]

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using BririTro.Components;
+using BririTro.Converters;
 using BririTro.Models;
 using Plugin.Settings;
 using Xamarin.Forms;
@@ -30,6 +32,16 @@ namespace BririTro.Tests
             Assert.Throws<Exception>(() => group.Put("Ratio", 1.5f));
             Assert.Throws<Exception>(() => group.Get<object>("Count"));
             File.Delete(CrossSettings.FilePath);
+        }
+
+        [Fact]
+        public void The_hex_colour_converter_turns_a_colour_back_into_hex_text()
+        {
+            var converter = new HexColorConverter();
+            var colour = converter.Convert("00C000", typeof(Color), null, CultureInfo.InvariantCulture);
+            var text = converter.ConvertBack(colour, typeof(string), null, CultureInfo.InvariantCulture);
+            Assert.Equal("#FF00C000", text);
+            Assert.Equal(colour, converter.Convert(text, typeof(Color), null, CultureInfo.InvariantCulture));
         }
 
         [Fact]

@@ -125,7 +125,9 @@ namespace BririTro.Tests
             var url = session.ServerUrl;
             session.Server.StopAsync().Wait();
             session.Main(() => session.App.FetchLocalizableObjects());
+            session.Answer(session.WaitForAlert("Localizable Objects Loading Error"), true);
             session.WaitFor(() => !session.App.IsFetchingLocalizableObjects);
+            session.Main(() => Assert.Equal(new[] { "Valve 3", "Van 12" }, session.App.SuggestLocalizationObjects("va").Select(v => v.Name)));
             session.StartServer(url: url);
             session.Main(() => session.List.ViewModel.RefreshCommand.Execute(null));
             session.WaitFor(() => loads == 2 && !session.List.ViewModel.IsBusy);
