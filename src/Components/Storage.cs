@@ -231,8 +231,8 @@ namespace BririTro.Components
         {
             string key = string.Format("{0}_{1}", groupKey, propertyName);
 
-            // Dispatches on the runtime type. Null matches no type pattern, so it is stored as a
-            // null string, the only supported type that can be null.
+            // Dispatches on the runtime type. Null matches no type pattern and is stored as a null
+            // string, the only supported type that can be null.
             switch (value)
             {
                 case null:
