@@ -25,7 +25,7 @@ namespace BririTro
 		public double Number
 		{
 			get { return (double)GetValue(NumberProperty); }
-			set { SetValue(NumberProperty, (double)value); }
+			set { SetValue(NumberProperty, value); }
 		}
 
 		public static readonly BindableProperty NumberProperty = BindableProperty.Create<DataHolder, double>(p => p.Number, 0, BindingMode.OneWay);

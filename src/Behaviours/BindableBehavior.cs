@@ -28,7 +28,7 @@ namespace BririTro.Behaviours
 
 		protected override void OnDetachingFrom(T view)
 		{
-			((BindableObject)view).BindingContextChanged -= OnBindingContextChanged;
+			view.BindingContextChanged -= OnBindingContextChanged;
 		}
 
         /// <summary>
