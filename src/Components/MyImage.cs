@@ -106,8 +106,7 @@ namespace BririTro.Components
         public static async Task<Bitmap> GetBitmapAsync(ImageSource source)
         {
             IImageSourceHandler handler = GetHandler(source);
-            Bitmap returnValue = await handler.LoadImageAsync(source, global::Android.App.Application.Context).ConfigureAwait(false);
-            return returnValue;
+            return await handler.LoadImageAsync(source, global::Android.App.Application.Context).ConfigureAwait(false);
         }
 
     }

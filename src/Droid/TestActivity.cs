@@ -96,13 +96,9 @@ namespace BririTro.Droid
                 .Put("@type", "MusicRecording")
             .Put("@id", "https://example.com/music/recording")
             .Put("name", "Album Title");
-            var jsonString = jsonObj.ToString();
-
-            //An AssistContent object is included in outContent.
-            AssistContent assistContent = outContent;
 
             //The first character must be an open brace
-            assistContent.StructuredData = jsonString;
+            outContent.StructuredData = jsonObj.ToString();
         }
     }
 }

@@ -92,10 +92,9 @@ namespace BririTro.ViewModels
                     // The password is written only after a successful sign-in, and with
                     // remembering off it is overwritten with an empty string.
                     App.PutValue(nameof(Password), StorePassword ? Password : "");
-                    var p = new MainPage();
                     // The main page is put in place before AuthenticationPerformed is sent, so its
                     // view models are created in time to receive it.
-                    Application.Current.MainPage = p;
+                    Application.Current.MainPage = new MainPage();
                     MessagingCenterEx.Send(this, new AuthenticationPerformed(result.Content));
                 }
                 else

@@ -336,8 +336,7 @@ namespace BririTro.ViewModels
 
             // StatusColor must be a hex colour string. Direction may be null, in which case null
             // is passed to Generate.
-            var filename = await new MyImage().Generate(imageTemplate, localizableObject?.LastEvent?.Direction, Color.FromHex(localizableObject.StatusColor), Size.Zero).ConfigureAwait(false);
-            return filename;
+            return await new MyImage().Generate(imageTemplate, localizableObject?.LastEvent?.Direction, Color.FromHex(localizableObject.StatusColor), Size.Zero).ConfigureAwait(false);
         }
 
         private async Task ExecutePinsVisibilityCommand()
@@ -520,7 +519,7 @@ namespace BririTro.ViewModels
         {
             if (position != null)
             {
-                var pin = new MapPin()
+                return new MapPin()
                 {
                     Title = $"{position.PositionDate} ({TimeSpan.FromSeconds(stopData.StopTime).ToString(@"dd\.hh\:mm\:ss")})",
                     Subtitle = stopData.Address,
@@ -530,8 +529,6 @@ namespace BririTro.ViewModels
                     Image = "rest.png",
                     LayerName = LAYER_STOPS
                 };
-
-                return pin;
             }
 
             return null;
@@ -541,7 +538,7 @@ namespace BririTro.ViewModels
         {
             if (position != null)
             {
-                var pin = new MapPin()
+                return new MapPin()
                 {
                     Title = $"{position.PositionDate}",
                     Position = new Position(position.Latitude, position.Longitude),
@@ -550,8 +547,6 @@ namespace BririTro.ViewModels
                     Image = isStartingPoint ? "start.png" : "finish.png",
                     LayerName = LAYER_STOPS
                 };
-
-                return pin;
             }
 
             return null;

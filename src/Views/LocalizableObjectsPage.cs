@@ -115,13 +115,11 @@ namespace BririTro.Views
 
             if (Device.RuntimePlatform == Device.Android) _searchbar.HeightRequest = 45;
 
-            var layout = new StackLayout
+            Content = new StackLayout
             {
                 Padding = new Thickness(3, 1),
                 Children = { _searchbar, _listView }
             };
-
-            Content = layout;
 
             this.BindProperty(ItemSelectedCommandProperty, "SelectedCommand", BindingMode.OneWay);
         }
