@@ -170,15 +170,15 @@ namespace BririTro.Controls
                 {
                     // Children are added in the order caption, value, separator, so index 1 is the
                     // first value label.
-                    int children = 1;
+                    int valueIndex = 1;
                     foreach (var item in dataSource)
                     {
-                        ((Label)Children[children]).Text = GetEntryValue(item.Value);
+                        ((Label)Children[valueIndex]).Text = GetEntryValue(item.Value);
 
                         // Steps to the next value label: 3 children per entry with separators, 2
                         // without. SeparatorHeight must not have changed since the rows were
                         // built, or the index hits the wrong child.
-                        children = SeparatorHeight > 0 ? children += 3 : children += 2;
+                        valueIndex += SeparatorHeight > 0 ? 3 : 2;
 
 
                     }
