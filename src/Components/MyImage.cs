@@ -27,9 +27,9 @@ namespace BririTro.Components
 
                 // The copy has the source's width and height, so any corners that rotate outside
                 // that rectangle are cut off.
-                using (Bitmap btm = Bitmap.CreateBitmap(bitmap.Width, bitmap.Height, bitmap.GetConfig()))
+                using (Bitmap copy = Bitmap.CreateBitmap(bitmap.Width, bitmap.Height, bitmap.GetConfig()))
                 {
-                    using (Canvas canvas = new Canvas(btm))
+                    using (Canvas canvas = new Canvas(copy))
                     {
                         using (Paint paint = new Paint())
                         {
@@ -56,7 +56,7 @@ namespace BririTro.Components
 
                             var ms = new MemoryStream();
                             // PNG is lossless, so the quality argument 0 is ignored.
-                            btm.Compress(Bitmap.CompressFormat.Png, 0, ms);
+                            copy.Compress(Bitmap.CompressFormat.Png, 0, ms);
 
                             // Give back the modified bitmap.
                             return ImageSource.FromStream(() =>

@@ -23,11 +23,11 @@ namespace BririTro.Converters
         {
             // A null value or any other type throws ArgumentException. A null SelectedItem is
             // passed through, which happens when a selection is cleared.
-            var temp = value as SelectedItemChangedEventArgs;
-            if (temp == null)
+            var eventArgs = value as SelectedItemChangedEventArgs;
+            if (eventArgs == null)
                 throw new ArgumentException("Expected SelectedItemChangedEventArgs as value", "value");
 
-            return temp.SelectedItem;
+            return eventArgs.SelectedItem;
         }
 
         /// <summary>

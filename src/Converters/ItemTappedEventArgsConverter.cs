@@ -24,11 +24,11 @@ namespace BririTro.Converters
         {
             // A null value or any other type throws ArgumentException instead of returning null,
             // so a wrong event wiring fails loudly.
-            var temp = value as ItemTappedEventArgs;
-            if (temp == null)
+            var eventArgs = value as ItemTappedEventArgs;
+            if (eventArgs == null)
                 throw new ArgumentException("Expected TappedEventArgs as value", "value");
 
-            return temp.Item;
+            return eventArgs.Item;
         }
 
         /// <summary>

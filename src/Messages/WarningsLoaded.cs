@@ -23,9 +23,9 @@ namespace BririTro.Messages
         /// <summary>
         /// The list is stored as passed, not copied.
         /// </summary>
-        public WarningsLoaded(List<Warning> Warnings)
+        public WarningsLoaded(List<Warning> warnings)
         {
-            this.Warnings = Warnings;
+            Warnings = warnings;
         }
     }
 }

@@ -25,9 +25,9 @@ namespace BririTro.ViewModels
         public Command ViewTrackCommand => viewTrackCommand 
             ?? (viewTrackCommand = new Command(async () => await ExecuteViewTrack()));
 
-        Command viewHistory;
-        public Command ViewHistoryCommand => viewHistory 
-            ?? (viewHistory = new Command(async () => await ExecuteViewHistory()));
+        Command viewHistoryCommand;
+        public Command ViewHistoryCommand => viewHistoryCommand 
+            ?? (viewHistoryCommand = new Command(async () => await ExecuteViewHistory()));
 
         async Task ExecuteViewHistory()
         {

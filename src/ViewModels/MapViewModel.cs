@@ -463,7 +463,7 @@ namespace BririTro.ViewModels
             return null;
         }
 
-        private void RedrawAllLocalizableObjectPins(IList<LocalizableObject> localizableObject)
+        private void RedrawAllLocalizableObjectPins(IList<LocalizableObject> localizableObjects)
         {
             lock (LOCK_PINS)
             {
@@ -493,14 +493,14 @@ namespace BririTro.ViewModels
                 }
                 else
                 {
-                    var selectedPinToRemove = PinsOnMap.Where(p => p.LayerName == layerName);
+                    var pinsToRemove = PinsOnMap.Where(p => p.LayerName == layerName);
 
                     if (clause != null)
-                        selectedPinToRemove = selectedPinToRemove.Where(clause);
+                        pinsToRemove = pinsToRemove.Where(clause);
 
                     // ToList materialises the filter first, so removing items does not change the
                     // collection being enumerated.
-                    foreach (var item in selectedPinToRemove.ToList())
+                    foreach (var item in pinsToRemove.ToList())
                     {
                         try
                         {

@@ -72,7 +72,7 @@ namespace BririTro.Views
                 }
             };
 
-            var rv = new RelativeLayout
+            var iconLayout = new RelativeLayout
             {
                 VerticalOptions = LayoutOptions.CenterAndExpand,
                 HorizontalOptions = LayoutOptions.CenterAndExpand
@@ -80,13 +80,13 @@ namespace BririTro.Views
 
             // Base and arrow share the same 40x40 box, so the arrow is drawn over the
             // status-coloured base; adding the arrow first would hide it underneath.
-            rv.Children.Add(iconBase, xConstraint: Constraint.Constant(0), yConstraint: Constraint.Constant(0), widthConstraint: Constraint.Constant(40), heightConstraint: Constraint.Constant(40));
-            rv.Children.Add(icon, xConstraint: Constraint.Constant(0), yConstraint: Constraint.Constant(0), widthConstraint: Constraint.Constant(40), heightConstraint: Constraint.Constant(40));
+            iconLayout.Children.Add(iconBase, xConstraint: Constraint.Constant(0), yConstraint: Constraint.Constant(0), widthConstraint: Constraint.Constant(40), heightConstraint: Constraint.Constant(40));
+            iconLayout.Children.Add(icon, xConstraint: Constraint.Constant(0), yConstraint: Constraint.Constant(0), widthConstraint: Constraint.Constant(40), heightConstraint: Constraint.Constant(40));
 
-            grid.Children.Add(rv, 0, 0);
+            grid.Children.Add(iconLayout, 0, 0);
             // The icon spans both rows, so name and time sit beside it on the left and plate and
             // driver stack on the right.
-            Grid.SetRowSpan(rv, 2);
+            Grid.SetRowSpan(iconLayout, 2);
             grid.Children.Add(lblName, 1, 0);
             grid.Children.Add(lblLastUpdate, 1, 1);
             grid.Children.Add(lblPlate, 2, 0);
