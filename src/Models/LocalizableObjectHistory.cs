@@ -80,14 +80,14 @@ namespace BririTro.Models
             HistoryLine yesterdayTrack = new HistoryLine ()
             {
                 Color = yesterdayColor,
-                LineWidth = PlatformSwitcher.On<int> ("iOS", 5).On ("Android", 10).Value,
+                LineWidth = PlatformSwitcher.On<int> (Device.iOS, 5).On (Device.Android, 10).Value,
                 LocalizableObjectServerId = LocalizableObjectServerId
             };
 
             HistoryLine todayTrack = new HistoryLine ()
             {
                 Color = todayColor,
-                LineWidth = PlatformSwitcher.On<int> ("iOS", 5).On ("Android", 10).Value,
+                LineWidth = PlatformSwitcher.On<int> (Device.iOS, 5).On (Device.Android, 10).Value,
                 LocalizableObjectServerId = LocalizableObjectServerId
             };
 
@@ -122,7 +122,7 @@ namespace BririTro.Models
             HistoryLine newHistoryLine = new HistoryLine()
             {
                 Color = lineColor,
-                LineWidth = PlatformSwitcher.On<int>("iOS", 5).On("Android", 10).Value,
+                LineWidth = PlatformSwitcher.On<int>(Device.iOS, 5).On(Device.Android, 10).Value,
                 LocalizableObjectServerId = LocalizableObjectServerId
             };
 

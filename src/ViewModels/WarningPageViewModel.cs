@@ -23,9 +23,7 @@ namespace BririTro.ViewModels
         {
             app.PropertyChanged += (object o, PropertyChangedEventArgs e) =>
             {
-                // The name must match the App property exactly; a rename there silently stops
-                // IsBusy from updating.
-                if (e.PropertyName == "IsFetchingWarnings")
+                if (e.PropertyName == nameof(app.IsFetchingWarnings))
                     IsBusy = app.IsFetchingWarnings;
             };
 
