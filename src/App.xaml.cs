@@ -114,11 +114,8 @@ namespace BririTro
                     wayDomain: sender.WayDomain,
                     userId: args.AuthenticationToken.UserId
                 );
-                var t1 = FetchLocalizableObjects();
-                var t2 = FetchWarnings();
-
                 // The repeating timers start only after the first load of both lists has finished.
-                await Task.WhenAll(t1, t2);
+                await Task.WhenAll(FetchLocalizableObjects(), FetchWarnings());
 
                 Device.StartTimer(TIMER_FETCH_WARNINGS, () =>
                 {
