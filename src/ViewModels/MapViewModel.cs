@@ -241,18 +241,18 @@ namespace BririTro.ViewModels
 
                 // All positions are flattened in movement order. The first one becomes the start
                 // flag and the last one the finish flag.
-                var filteredPositions = args.History.Movements.SelectMany(move => move.Positions, (move, position) => position).ToList();
+                var allPositions = args.History.Movements.SelectMany(move => move.Positions, (move, position) => position).ToList();
                 // A route needs at least two positions. With one or none, the user gets a
                 // no-history alert instead of a zoom.
-                if (filteredPositions.Count > 1)
+                if (allPositions.Count > 1)
                 {
                     // This relies on a page that holds a TKCustomMap named "map".
                     var map = page.FindByName<TKCustomMap>("map");
-                    map.FitMapRegionToPositions(filteredPositions.Select(position => new Position(position.Latitude, position.Longitude)), true);
+                    map.FitMapRegionToPositions(allPositions.Select(position => new Position(position.Latitude, position.Longitude)), true);
 
-                    var startFlag = CreateRouteFlag(filteredPositions.First(), true);
+                    var startFlag = CreateRouteFlag(allPositions.First(), true);
                     PinsOnMap.Add(startFlag);
-                    var endFlag = CreateRouteFlag(filteredPositions.Last(), false);
+                    var endFlag = CreateRouteFlag(allPositions.Last(), false);
                     PinsOnMap.Add(endFlag);
                 }
                 else
@@ -278,15 +278,15 @@ namespace BririTro.ViewModels
                     }
                 }
 
-                var filteredPositions = args.History.Movements.SelectMany(move => move.Positions, (move, position) => position).ToList();
-                if (filteredPositions.Count > 1)
+                var allPositions = args.History.Movements.SelectMany(move => move.Positions, (move, position) => position).ToList();
+                if (allPositions.Count > 1)
                 {
                     var map = page.FindByName<TKCustomMap>("map");
-                    map.FitMapRegionToPositions(filteredPositions.Select(position => new Position(position.Latitude, position.Longitude)), true);
+                    map.FitMapRegionToPositions(allPositions.Select(position => new Position(position.Latitude, position.Longitude)), true);
 
-                    var startFlag = CreateRouteFlag(filteredPositions.First(), true);
+                    var startFlag = CreateRouteFlag(allPositions.First(), true);
                     PinsOnMap.Add(startFlag);
-                    var endFlag = CreateRouteFlag(filteredPositions.Last(), false);
+                    var endFlag = CreateRouteFlag(allPositions.Last(), false);
                     PinsOnMap.Add(endFlag);
                 }
                 else
