@@ -58,7 +58,7 @@ namespace BririTro.Components
 	/// </summary>
 	public class DataFetcher
 	{
-        #region propertires
+        #region properties
 
         public string AppVersion { get; private set; }
 		public string DeviceIdentifier { get; private set; }

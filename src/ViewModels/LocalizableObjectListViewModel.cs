@@ -70,7 +70,7 @@ namespace BririTro.ViewModels
 
         Command selectedCommand;
         public Command SelectedCommand => selectedCommand
-            ?? (selectedCommand = new Command<BririTro.Models.LocalizableObject>(async (selectedItem) => await ExecuteSelectedCommand(selectedItem)));
+            ?? (selectedCommand = new Command<LocalizableObject>(async (selectedItem) => await ExecuteSelectedCommand(selectedItem)));
 
 
         LocalizableObject _selectedLocalizableObject;
@@ -141,7 +141,7 @@ namespace BririTro.ViewModels
 
         }
 
-        async Task ExecuteSelectedCommand(BririTro.Models.LocalizableObject selectedItem)
+        async Task ExecuteSelectedCommand(LocalizableObject selectedItem)
         {
             MessagingCenterEx.Send(this, new LocalizableObjectSelected(selectedItem));
         }
